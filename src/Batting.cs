@@ -586,7 +586,7 @@ namespace MileTix
         {
             System.Diagnostics.Debug.Assert(null != cells);
             System.Diagnostics.Debug.Assert(cells.Count >= 29);
-            MLB.Team team = MLB.Team.Unknown;
+            MLB.Team team = MLB.InvalidTeam;
             string teamName = cells[1];
             if (BaseballReference.BrTeamToMlbTeam.ContainsKey(teamName))
             {
@@ -735,7 +735,7 @@ namespace MileTix
 
                 // The site's own team codes are tried first. MLB.GetTeamCode is used only when the
                 // code is missing from that map, because it also depends on the year.
-                MLB.Team teamCode = MLB.Team.Unknown;
+                MLB.Team teamCode = MLB.InvalidTeam;
                 if (BaseballReference.BrTeamToMlbTeam.ContainsKey(team))
                 {
                     teamCode = BaseballReference.BrTeamToMlbTeam[team];
@@ -744,7 +744,7 @@ namespace MileTix
                 {
                     teamCode = MLB.GetTeamCode(team,
                                                yearNumber);
-                    if (MLB.Team.Unknown == teamCode &&
+                    if (MLB.InvalidTeam == teamCode &&
                         !Enum.IsDefined(typeof(MLB.Team),
                                         teamCode))
                     {
@@ -933,7 +933,7 @@ namespace MileTix
                     continue;
                 }
 
-                MLB.Team teamCode = MLB.Team.Unknown;
+                MLB.Team teamCode = MLB.InvalidTeam;
                 if (BaseballReference.BrTeamToMlbTeam.ContainsKey(teamName))
                 {
                     teamCode = BaseballReference.BrTeamToMlbTeam[teamName];
@@ -942,7 +942,7 @@ namespace MileTix
                 {
                     teamCode = MLB.GetTeamCode(teamName,
                                                year);
-                    if (MLB.Team.Unknown == teamCode &&
+                    if (MLB.InvalidTeam == teamCode &&
                         !Enum.IsDefined(typeof(MLB.Team),
                                         teamCode))
                     {
@@ -970,7 +970,7 @@ namespace MileTix
             System.Diagnostics.Debug.Assert(null != cells);
             System.Diagnostics.Debug.Assert(cells.Count >= 29);
             int year = Utils.Convert<int>(cells[0], 0);
-            MLB.Team team = MLB.Team.Unknown;
+            MLB.Team team = MLB.InvalidTeam;
             string teamName = cells[2];
             if (BaseballReference.BrTeamToMlbTeam.ContainsKey(teamName))
             {

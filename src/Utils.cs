@@ -583,7 +583,7 @@ namespace MileTix
 		/// </summary>
 		/// <param name="str">the string.</param>
 		/// <returns><c>true</c> if yes, <c>false</c> if not.</returns>
-		public static bool IsValidDateString( string str )
+		public static bool IsValidDateString( this string str )
 		{
 			Debug.Assert( str != null );
 			DateTime dt;
@@ -597,7 +597,7 @@ namespace MileTix
 		/// </summary>
 		/// <param name="str">the string.</param>
 		/// <returns><c>true</c> if yes, <c>false</c> if not.</returns>
-		public static bool IsValidIntString( string str )
+		public static bool IsValidIntString( this string str )
 		{
 			Debug.Assert( str != null );
 			int i;

@@ -47,7 +47,7 @@ namespace MileTix
 			Debug.Assert( cells != null );
 
 			var year = Utils.Convert( cells[ 0 ], 0 );			// .Year
-			var team = MLB.Team._INVALID;
+			var team = MLB.InvalidTeam;
 			var sTeam = cells[ 2 ];
 			// The site's own abbreviations are mapped first; anything else is resolved by year,
 			// since the same letters can mean different clubs in different seasons.
@@ -138,7 +138,7 @@ namespace MileTix
 				if ( sTeam.Length > 3 ) // encoded by age instead of year - filter it off
 					continue;
 
-				MLB.Team team = MLB.Team._INVALID;
+				MLB.Team team = MLB.InvalidTeam;
 				if ( BaseballReference.BrTeamToMlbTeam.ContainsKey( sTeam ) )
 				{
 					team = BaseballReference.BrTeamToMlbTeam[ sTeam ];
@@ -146,7 +146,7 @@ namespace MileTix
 				else
 				{
 					team = MLB.GetTeamCode( sTeam, year );
-					if ( team == MLB.Team._INVALID && !Enum.IsDefined( typeof( MLB.Team ), team ) )
+					if ( team == MLB.InvalidTeam && !Enum.IsDefined( typeof( MLB.Team ), team ) )
 						continue;		// for teams we don't care about, probably from AAA or something
 				}
 
