@@ -197,7 +197,7 @@ namespace MileTix
                 root = root.Substring(0, root.Length - 1);
             }
             // Always joins with '/'; the Get*Path callers then convert separators for the target,
-            // giving for example LocalReadRoot + "\teams\BOS\2004.shtml".
+            // giving for example LocalReadRoot + "\teams\BOS\2004.shtml" on Windows.
             return root + "/" + relPath;
         }
 
@@ -206,11 +206,11 @@ namespace MileTix
         }
 
         public string GetLocalReadPath(string relPath) {
-            return AddRoot(this.RemoveRoot(relPath), this.LocalReadRoot).Replace("/", "\\");
+            return AddRoot(this.RemoveRoot(relPath), this.LocalReadRoot).Replace('/', Path.DirectorySeparatorChar);
         }
 
         public string GetLocalWritePath(string relPath) {
-            return this.LocalWriteRoot == null ? null : AddRoot(this.RemoveRoot(relPath), this.LocalWriteRoot).Replace("/", "\\");
+            return this.LocalWriteRoot == null ? null : AddRoot(this.RemoveRoot(relPath), this.LocalWriteRoot).Replace('/', Path.DirectorySeparatorChar);
         }
 
         public string GetFtpPath(string relPath) {

@@ -1648,10 +1648,10 @@ namespace MileTix
 			if( !string.IsNullOrEmpty( tag ) )
 			{
 				string beginTag = "<" + tag;
-				int pos = -1;
-				// RemoveTag shortens the string, but the search still resumes one past pos, so two
-				// tags that end up next to each other can both be found.
-				while( ( pos = result.IndexOf( beginTag, pos + 1 ) ) >= 0 )
+				int pos = 0;
+				// RemoveTag shortens the string, so the search resumes at pos, where a tag that
+				// now starts there is found too.
+				while( ( pos = result.IndexOf( beginTag, pos ) ) >= 0 )
 				{
 					result = RemoveTag( result, pos );
 				}
@@ -1706,12 +1706,9 @@ namespace MileTix
 			string str = null;
 			if( File.Exists( fileName ) )
 			{
-				// WebClient also reads local file paths, and here it decodes them as UTF-8.
-				using( var wc = new WebClient { Encoding = System.Text.Encoding.UTF8 } )
-				{
-					Trace.WriteLine( string.Format( "Reading {0}", fileName ) );
-					str = wc.DownloadString( fileName );
-				}
+				// The file is decoded as UTF-8.
+				Trace.WriteLine( string.Format( "Reading {0}", fileName ) );
+				str = File.ReadAllText( fileName, System.Text.Encoding.UTF8 );
 			}
 			return str;
 		}
@@ -1734,9 +1731,9 @@ namespace MileTix
 
 		public static string TransformUrl( string url )
 		{
-			// The scheme becomes a drive root and slashes become backslashes, so each URL maps to
-			// one file path made of its host and path segments.
-			return url.Replace( "https://", @"F:\" ).Replace( "http://", @"F:\" ).Replace( "/", @"\" );
+			// The scheme becomes a drive root and slashes become directory separators, so each URL
+			// maps to one file path made of its host and path segments.
+			return url.Replace( "https://", @"F:\" ).Replace( "http://", @"F:\" ).Replace( '/', Path.DirectorySeparatorChar );
 		}
 
 		public static string ReadUrl( string url, int delayAfter = 50 )
