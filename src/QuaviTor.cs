@@ -71,10 +71,11 @@ namespace MileTix
                 return null;
 
             string http_root = HttpRoot.ToLower();
-            // Scans rows of the roster table up to </tbody>. Manager links are skipped, and
-            // anything after ".html" (anchors, query strings) is cut off.
-            for (int pos = text.IndexOf("<tr><td align=left>", tbody_pos + 1); pos > 0 && pos < end_pos;
-                pos = text.IndexOf("<tr><td align=left>", pos + 1))
+            // Scans rows of the roster table up to </tbody>, by the player cell that opens each
+            // row, with or without a row color. Manager links are skipped, and anything after
+            // ".html" (anchors, query strings) is cut off.
+            for (int pos = text.IndexOf("<td align=left>", tbody_pos + 1); pos > 0 && pos < end_pos;
+                pos = text.IndexOf("<td align=left>", pos + 1))
             {
                 string url = Utils.GetTextBetween(text, pos, "<a href=", ">", out pos);
                 string url_lower = url.ToLower();
@@ -85,8 +86,8 @@ namespace MileTix
                         url = url.Substring(0, pos2 + ".html".Length);
 
                     // A relative link is taken to sit under /players/, and the site root is then
-                    // prefixed when it is absent.
-                    if (!url.StartsWith("/"))
+                    // prefixed when it is absent; an absolute link is kept as it is.
+                    if (!url.StartsWith("/") && !url_lower.StartsWith(http_root))
                         url = "/players/" + url;
                     if (!url.ToLower().StartsWith(http_root))
                         url = HttpRoot + url;
