@@ -410,6 +410,9 @@ namespace MileTix
                 case "saint louis cardinals":
                 case "st. louis cardinals":
                 case "cardinals":
+                case "saint louis perfectos":
+                case "st. louis perfectos":
+                case "perfectos":
                 case "stl-n":
                 case "sln":
                     if (year >= NLBrownsInauguralYear)
@@ -508,6 +511,9 @@ namespace MileTix
                         teamID = Team.BAL;
                     break;
                 case "milwaukee brewers":
+                case "brewers":
+                case "milwaukee brewers i":
+                case "brewers i":
                     if (year >= PilotsMoveToMilwaukee)
                         teamID = Team.MIL;
                     else if (year >= BrewersIInauguralYear && year < BrewersIMoveToStLouis)
@@ -1655,6 +1661,9 @@ namespace MileTix
             string seriesTypeName = null;
             switch (seriesType)
             {
+                case SeriesType.SpringTraining:
+                    seriesTypeName = "Spring Training";
+                    break;
                 case SeriesType.RegularSeason:
                     seriesTypeName = "Regular Season";
                     break;
@@ -1663,6 +1672,9 @@ namespace MileTix
                     break;
                 case SeriesType.LeagueSeries:
                     seriesTypeName = "League Championship Series";
+                    break;
+                case SeriesType.WildcardGame:
+                    seriesTypeName = "Wild Card Game";
                     break;
                 case SeriesType.WorldSeries:
                     seriesTypeName = "World Series";
@@ -1681,8 +1693,8 @@ namespace MileTix
 
         /// <summary>
         /// Converts a Baseball-Reference code to a Team. Three codes differ from the enum names.
-        /// Other text is tried as an enum name and then as a general name, so year-dependent names
-        /// still need the year.
+        /// Other text is looked up in BaseballReference.BrTeamToMlbTeam, then tried as an enum name
+        /// and then as a general name, so year-dependent names still need the year.
         /// </summary>
         public static Team FromBaseballReferenceTeamCode(string brCode, int year)
         {
@@ -1700,8 +1712,11 @@ namespace MileTix
                     team = Team.TB;
                     break;
                 default:
-                    // first, try parsing it as a Team code...
-                    if (Enum.IsDefined(typeof(Team), brCode))
+                    // first, the table of Baseball-Reference codes...
+                    if (BaseballReference.BrTeamToMlbTeam.ContainsKey(brCode))
+                        team = BaseballReference.BrTeamToMlbTeam[brCode];
+                    // ... then, try parsing it as a Team code...
+                    else if (Enum.IsDefined(typeof(Team), brCode))
                         team = (Team)Enum.Parse(typeof(Team), brCode);
                     else
                         // ... if not, parse it as a team name or abbreviation
@@ -1717,17 +1732,17 @@ namespace MileTix
         #region Standings and Elimination Numbers
 
         /// <summary>
-        /// Downloads the standings page, pulls out the AL West table, and returns it as a
-        /// standalone HTML table. Houston is shown in bold, and an E# column is added from
-        /// September on.
+        /// Downloads the standings page (by default the current address; a caller may give a copy
+        /// of it), pulls out the AL West table, and returns it as a standalone HTML table. Houston
+        /// is shown in bold, and an E# column is added from September on.
         /// </summary>
-        public static string GetStandingsHtml()
+        public static string GetStandingsHtml(string url = "https://www.cbssports.com/mlb/standings/regular/")
         {
             // Forces TLS 1.2 for the process before the HTTPS download.
             ServicePointManager.Expect100Continue = true;
             ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
 
-            var standingsHtml = Http.ReadFile("https://www.cbssports.com/mlb/standings/regular/");
+            var standingsHtml = Http.ReadFile(url);
             var teamLinks = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
                 { {"Houston", "http://astros.com"},
                 {"Seattle", "http://mariners.com"},
