@@ -594,11 +594,11 @@ namespace MileTix
             }
             else
             {
-                team = MLB.GetTeamCode(cells[2],
+                team = MLB.GetTeamCode(teamName,
                                        year);
             }            
             // Skipping three cells leaves games at index 0. The team has already been read from
-            // cells[1], with cells[2] used as a fallback.
+            // cells[1], by the site's code or else by year.
             BattingStats batting = BattingStats.FromStringList(
                 cells.Skip(3).ToList()
                 );

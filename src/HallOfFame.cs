@@ -170,7 +170,7 @@ namespace MileTix {
                 case "colombia":            country = "CL"; break;
                 case "cuba":                country = "CU"; break;
                 case "taiwan":              country = "TW"; break;
-                case "austrailia":          country = "AU"; break;
+                case "australia":           country = "AU"; break;
                 case "korea":
                 case "south korea":         country = "KO"; break;
                 case "puerto rico":         country = "PR"; break;

@@ -83,6 +83,8 @@ namespace MileTix
             var relationship = (Relationship)(-1);
             var result = Enum.TryParse(text, true, out relationship);
             if (!result) {
+                // TryParse set 0 on failure; put the sentinel back.
+                relationship = (Relationship)(-1);
                 // try partial text
                 if (text.Contains("&")) {
                     var texts = text.Split(new[] { '&' });

@@ -30,7 +30,8 @@ namespace MileTix {
 
             do {
                 try {
-                    var players = ParseBaseballReferenceForPlayers(html, refresh).ToList();
+                    // A null list (a player failed to load) leaves the season with no players.
+                    var players = ParseBaseballReferenceForPlayers(html, refresh)?.ToList();
 
                     season = new Season {
                         Team = team,
@@ -94,12 +95,12 @@ namespace MileTix {
             var ids = new List<string>();
 
             int current = tableStart;
-            // Scans rows only until tableEnd; a row with no player link before tableEnd ends the
-            // scan for the whole table.
+            // Scans rows only until tableEnd; a row with no player link before tableEnd (or at all)
+            // ends the scan for the whole table.
             while (((current = html.IndexOf("<tr", current)) >= 0) && (current < tableEnd)) {
                 // After the "/players/" prefix, skips to the next slash, so the id is the text
                 // between that slash and ".shtml".
-                if (((current = html.IndexOf("<a href=\"/players/", current)) >= tableEnd) || ((current = html.IndexOf("/", current + ("<a href=\"/players/").Length)) >= tableEnd)) {
+                if (((current = html.IndexOf("<a href=\"/players/", current)) < 0) || (current >= tableEnd) || ((current = html.IndexOf("/", current + ("<a href=\"/players/").Length)) >= tableEnd)) {
                     break;
                 }
                 int next = html.IndexOf(".shtml", ++current);

@@ -59,7 +59,8 @@ namespace MileTix
 				{
 					idx = idxPrevious;
 					var idxNextH3 = html.IndexOf( @"<h3>", idxPrevious + 1 );
-					if ( 0 <= idxNextH3 )
+					// On the last page "next page" is plain text: no link before the <h3>, no nextUrl.
+					if ( 0 <= idxNextH3 && 0 <= html.IndexOf( "<a href=\"", idxPrevious, idxNextH3 - idxPrevious ) )
 					{
 						var previousPortion = html.Substring( idxPrevious, idxNextH3 - idxPrevious );
 
