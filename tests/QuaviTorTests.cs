@@ -46,7 +46,7 @@ namespace MileTix.Tests
             Assert.Contains("<tr bgcolor=#ffffff><td align=left><a href=/players/Doe_Johnny.html target=_top>Johnny Doe</a></td><td>P</td><td>2004-05</td><td>Apr 1, 1975</td><td>Houston</td><td>TX</td></tr>", roster);
             Assert.Contains("<a href=/players/Nunez_JR.html target=_top>J.R. Núñez</a></td><td>P</td><td>2004-05</td>", roster);
             Assert.Contains("<a href=/players/Smith_Bob.html target=_top>Bob Smith</a></td><td>PH</td><td></td>", roster);
-            Assert.Contains("<td><a href=aaaroster" + "n.html>N</a></td>", roster);
+            Assert.Contains("<td><a href=aaarostern.html>N</a></td>", roster);
             Assert.True(roster.IndexOf("Doe_Johnny") < roster.IndexOf("Nunez_JR") && roster.IndexOf("Nunez_JR") < roster.IndexOf("Smith_Bob"));
             var rosterN = Written("players/aaarostern.html");
             Assert.Contains("Nunez_JR", rosterN);
