@@ -128,7 +128,7 @@ namespace MileTix.Tests
             Assert.Null(Player.FromXml(new Player { CommonName = "X", Nicknames = new System.Collections.Generic.List<string>() }.ToXml()).Nicknames);
         }
 
-        static string TeamTable(string title, string end, params string[] ids)
+        static string TeamTable(string title, params string[] ids)
         {
             return "<h2>" + title + "</h2><table><thead><tr><th>Name</th></tr></thead><tbody>\n"
                 + string.Concat(ids.Select(id => "<tr><th><a href=\"/players/" + id[0] + "/" + id + ".shtml\">" + id + "</a></th><td>1</td></tr>\n"))
@@ -140,9 +140,9 @@ namespace MileTix.Tests
         {
             CachePlayerPage("roeja01", "Jake", "Roe");
             CachePlayerPage("smibo01", "Bob", "Smith");
-            var page = TeamTable("Team Batting", "Team Totals", "smibo01", "roeja01")
-                + TeamTable("Team Pitching", "Team Totals", "roeja01")
-                + TeamTable("Team Fielding", "</tbody>", "smibo01", "roeja01");
+            var page = TeamTable("Team Batting", "smibo01", "roeja01")
+                + TeamTable("Team Pitching", "roeja01")
+                + TeamTable("Team Fielding", "smibo01", "roeja01");
             TestDirectory.Write(BaseballReference.FileCache.GetLocalReadPath(BaseballReference.GetTeamSeasonPageUrl(MLB.Team.HOU, 2004)), page);
 
             var season = Season.FromBaseballReference(MLB.Team.HOU, 2004);
