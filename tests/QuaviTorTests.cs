@@ -13,11 +13,8 @@ namespace MileTix.Tests
     {
         static Player Parse(string commonName, string fullName, string houstonCode = "HOU")
         {
-            var html = Pages.PlayerHtml.Replace("<span>Johnny</span> Doe", commonName)
-                .Replace("John Quincy Doe", fullName).Replace(">HOU<", ">" + houstonCode + "<");
-            var player = Player.FromBaseballReferenceHtml(Pages.PlayerUrl, html);
-            player.QuaviTorId = QuaviTor.GenerateQuaviTorId(player);
-            return player;
+            return Pages.Player(Pages.PlayerHtml.Replace("<span>Johnny</span> Doe", commonName)
+                .Replace("John Quincy Doe", fullName).Replace(">HOU<", ">" + houstonCode + "<"));
         }
 
         static List<Player> Players()

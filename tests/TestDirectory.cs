@@ -43,9 +43,12 @@ namespace MileTix.Tests
             get { return File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "doejo01.shtml")); }
         }
 
-        public static Player Player()
+        /// <summary>
+        /// Parses the page, or a variant of it, and gives the player its QuaviTorId.
+        /// </summary>
+        public static Player Player(string html = null)
         {
-            var player = MileTix.Player.FromBaseballReferenceHtml(PlayerUrl, PlayerHtml);
+            var player = MileTix.Player.FromBaseballReferenceHtml(PlayerUrl, html ?? PlayerHtml);
             player.QuaviTorId = QuaviTor.GenerateQuaviTorId(player);
             return player;
         }
