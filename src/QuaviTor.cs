@@ -54,7 +54,7 @@ namespace MileTix
 
         public static List<string> GetPlayerUrls()
         {
-            var text = FileCache.ReadFile(AllTimeRosterUrl, false);
+            var text = FileCache.ReadOptionalFile(AllTimeRosterUrl, false);
             
             if (text == null)
                 return null;
@@ -156,10 +156,10 @@ namespace MileTix
                 Trace.WriteLine(string.Format("Reading {0}", filePath));
                 text = Utils.ReadFile(filePath);
             }
-            else if (null != (text = FileCache.ReadFile(oldPlayerPageUrl, false)))
+            else if (null != (text = FileCache.ReadOptionalFile(oldPlayerPageUrl, false)))
             {   // Read from cache or who knows where else
             }
-            else if (null != (text = FileCache.ReadFile(newPlayerPageUrl, false)))
+            else if (null != (text = FileCache.ReadOptionalFile(newPlayerPageUrl, false)))
             {   // Read from cache or who knows where else
             }
 
@@ -1795,8 +1795,8 @@ namespace MileTix
             if (trans != null && playerLinks != null)
             {
                 // The names arrive longest first, so "Jose Cruz Jr." is linked before "Jose Cruz"
-                // and the shorter name cannot split the longer one. A later, shorter name can
-                // still match text inside a link already inserted.
+                // and the shorter name cannot split the longer one. A later, shorter name that
+                // falls inside a link already inserted is left as it is.
                 foreach (var playerLink in playerLinks)
                 {
                     var playerName = playerLink.Key;
@@ -1804,6 +1804,13 @@ namespace MileTix
                     var startPos = 0;
                     while (-1 != (startPos = trans.IndexOf(playerName, startPos)))
                     {
+                        var openPos = trans.LastIndexOf("<a ", startPos, StringComparison.Ordinal);
+                        var closePos = openPos < 0 ? -1 : trans.IndexOf("</a>", openPos, StringComparison.Ordinal);
+                        if (closePos >= startPos)
+                        {
+                            startPos = closePos + "</a>".Length;
+                            continue;
+                        }
                         // Each replacement resumes after the inserted link, so a name that also
                         // appears inside the link text or markup is not matched again in the same
                         // pass.

@@ -74,6 +74,8 @@ namespace MileTix.Tests
         [Fact]
         public void TheRosterReadsBackAsPlayerUrls()
         {
+            File.Delete(QuaviTor.FileCache.GetLocalWritePath(QuaviTor.AllTimeRosterUrl));
+            Assert.Null(QuaviTor.GetPlayerUrls());
             var players = Players();
             QuaviTor.WritePlayerRoster(players);
             var urls = QuaviTor.GetPlayerUrls();
@@ -111,6 +113,11 @@ namespace MileTix.Tests
                 + "<a class=player href=/players/Nunez_JR.html target=_top>J.R. Nunez</a>.", html);
             Assert.Equal("Bob Smith", QuaviTor.InsertLinksForPlayerNamesIntoNonHyperlinkText("Bob Smith", null));
             Assert.Equal("by <a class=player href=/players/Smith_Bob.html target=_top>Bob Smith</a>", QuaviTor.InsertLinksForPlayerNames("by Bob Smith", links));
+            var son = Parse("Jose Cruz, Jr.", "Jose Luis Cruz");
+            son.QuaviTorId = "Cruz_Jose_Jr";
+            var cruz = QuaviTor.GetPlayerNamesAndLinks(new[] { Parse("Jose Cruz", "Jose Dilan Cruz"), son });
+            Assert.Equal("<a class=player href=/players/Cruz_Jose_Jr.html target=_top>Jose Cruz, Jr.</a> is the son of <a class=player href=/players/Cruz_Jose.html target=_top>Jose Cruz</a>.",
+                QuaviTor.InsertLinksForPlayerNames("Jose Cruz, Jr. is the son of Jose Cruz.", cruz));
 
             players[1].Biography = "Nunez and J.R. Nunez";
             Assert.Equal("Núñez and J.R. Núñez", players[1].Biography);
