@@ -1366,10 +1366,11 @@ namespace MileTix
                         division = year < DivisionRealignmentYear ? Division.NLE : Division.NLC;
                     break;
                 case Team.MIL:
-                    // Milwaukee's division goes AL West before 1994, then AL Central until the
-                    // move to the NL in 1998, then NL Central.
+                    // Milwaukee's division goes AL West before 1972, AL East before 1994, then AL
+                    // Central until the move to the NL in 1998, then NL Central.
                     if (year >= PilotsInauguralYear)
-                        division = year < DivisionRealignmentYear ? Division.ALW :
+                        division = year < SenatorsIIMoveToTexas ? Division.ALW :
+                                   year < DivisionRealignmentYear ? Division.ALE :
                                    year < BrewersIIMoveToNationalLeague ? Division.ALC : Division.NLC;
                     break;
                 case Team.LAD:
@@ -1426,7 +1427,7 @@ namespace MileTix
                     break;
                 case Team.DET:
                     if (year >= TigersInauguralYear)
-                        division = year < DivisionRealignmentYear ? Division.ALE : Division.ALC;
+                        division = year < BrewersIIMoveToNationalLeague ? Division.ALE : Division.ALC;
                     break;
                 case Team.CLE:
                     if (year >= BrewersIInauguralYear)

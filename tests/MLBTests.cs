@@ -42,6 +42,8 @@ namespace MileTix.Tests
             Assert.Equal(1962, MLB.InauguralYear(MLB.Team.HOU));
             Assert.Equal(MLB.Division.NLC, MLB.ToDivision(MLB.Team.HOU, 2012));
             Assert.Equal(MLB.Division.ALW, MLB.ToDivision(MLB.Team.HOU, 2013));
+            Assert.Equal(new[] { MLB.Division.ALW, MLB.Division.ALE, MLB.Division.ALC, MLB.Division.ALE, MLB.Division.ALC },
+                new[] { (MLB.Team.MIL, 1971), (MLB.Team.MIL, 1972), (MLB.Team.MIL, 1995), (MLB.Team.DET, 1997), (MLB.Team.DET, 1998) }.Select(t => MLB.ToDivision(t.Item1, t.Item2)));
             Assert.Equal("AL West", MLB.DivisionName(MLB.Division.ALW));
             Assert.Equal("AL Western Division", MLB.FullDivisionName(MLB.Division.ALW));
             Assert.Equal("NL Central Division", MLB.FullDivisionName(MLB.Division.NLC));
