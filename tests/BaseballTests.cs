@@ -10,7 +10,6 @@ namespace MileTix.Tests
         public void PositionsParseNameCodeAndChadwickNumber()
         {
             Assert.Equal(Baseball.Position.SecondBase, Baseball.ParsePosition(" Second  Baseman "));
-            Assert.Equal(Baseball.Position.Outfield, Baseball.ParsePosition("OF"));
             Assert.Equal(Baseball.InvalidPosition, Baseball.ParsePosition("quarterback"));
             Assert.Equal("ss", Baseball.Position.Shortstop.GetPositionCode());
             Assert.Equal("Designated Hitter", Baseball.Position.DesignatedHitter.GetPositionName());

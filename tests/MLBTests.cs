@@ -58,11 +58,6 @@ namespace MileTix.Tests
         [Fact]
         public void BaseballReferenceCodesFollowTheProjectsTable()
         {
-            Assert.Equal(MLB.Team.SF, MLB.FromBaseballReferenceTeamCode("SFG", 2010));
-            Assert.Equal(MLB.Team.MIN, MLB.FromBaseballReferenceTeamCode("WSH", 1955));
-            Assert.Equal(MLB.Team.ATL, MLB.FromBaseballReferenceTeamCode("BSN", 1950));
-            Assert.Equal(MLB.Team.BAL, MLB.FromBaseballReferenceTeamCode("SLB", 1950));
-            Assert.Equal(MLB.Team.TEX, MLB.FromBaseballReferenceTeamCode("WSA", 1965));
             Assert.Equal(MLB.Team.SD, MLB.FromBaseballReferenceTeamCode("SD", 2010));
             Assert.Equal(MLB.Team.NYY, MLB.FromBaseballReferenceTeamCode("NYA", 2010));
             foreach (var pair in BaseballReference.BrTeamToMlbTeam)

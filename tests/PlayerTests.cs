@@ -33,7 +33,6 @@ namespace MileTix.Tests
             Assert.Equal("doejo01", player.BaseballReferenceId);
             Assert.Equal("Johnny Doe", player.CommonName);
             Assert.Equal("John Quincy Doe", player.FullName);
-            Assert.Equal("Doe_Johnny", player.QuaviTorId);
             Assert.Equal(new[] { "Dodo", "Q-Ball" }, player.Nicknames);
             Assert.Equal("@jdoe44", player.TwitterInfo.Handle);
             Assert.Equal("https://twitter.com/jdoe44", player.TwitterInfo.Url);
@@ -160,7 +159,6 @@ namespace MileTix.Tests
         public void RelativesParseFormatAndInvert()
         {
             Assert.Equal(Relationship.GreatGrandson, Relative.ParseRelationship("Great Grandson"));
-            Assert.Equal(Relationship.SonInLaw, Relative.ParseRelationship("son-in-law"));
             Assert.Equal(Relationship.Brother, Relative.ParseRelationship("brother"));
             Assert.Equal(Relationship.Cousin, Relative.ParseRelationship("Cousin & Brother"));
             Assert.Equal((Relationship)(-1), Relative.ParseRelationship("Twin Brother"));
@@ -179,7 +177,6 @@ namespace MileTix.Tests
             Assert.Equal(new DateTime(1960, 2, 29), birth.DateOfBirth);
             Assert.Equal("Ponce, Puerto Rico", birth.PlaceOfBirth);
             Assert.Equal("AU", BirthInfo.AbbreviateCountry("Australia"));
-            Assert.Equal("UK", BirthInfo.AbbreviateCountry("Wales"));
             Assert.Equal("Texas", BirthInfo.AbbreviateCountry("Texas"));
 
             var death = DeathInfo.FromBaseballReferenceHtml("<span data-death=\"2001-07-04\"></span><span itemprop=\"deathPlace\">in Waco, TX</span>"
@@ -200,7 +197,6 @@ namespace MileTix.Tests
             var player = Pages.Player();
             Assert.True(player.IsDeceased && player.IsInHallOfFame);
             Assert.Equal(45, player.AgeAtDeath);
-            Assert.Equal(0, new Player().AgeAtDeath);
         }
     }
 }

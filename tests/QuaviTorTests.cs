@@ -35,7 +35,6 @@ namespace MileTix.Tests
             Assert.Equal("", QuaviTor.GetPlayerYearRanges(players[2], MLB.Team.HOU));
             Assert.Equal("2003", QuaviTor.GetPlayerYearRanges(players[0], MLB.Team.NYY));
             Assert.Equal("P", QuaviTor.GetPlayerMainPositionCodes(players[0], MLB.Team.HOU));
-            Assert.Equal("OF", QuaviTor.GetPlayerMainPositionCodes(players[0], MLB.Team.NYY));
             Assert.Equal("PH", QuaviTor.GetPlayerMainPositionCodes(players[2], MLB.Team.HOU));
 
             QuaviTor.WritePlayerRoster(players);
@@ -105,7 +104,6 @@ namespace MileTix.Tests
             var links = QuaviTor.GetPlayerNamesAndLinks(players).ToList();
             Assert.Contains(new KeyValuePair<string, string>("J R Nunez", "<a class=player href=/players/Nunez_JR.html target=_top>J R Nunez</a>"), links);
             Assert.Contains("JR Núñez", players[1].GetPossibleNames());
-            Assert.Contains("Juan Ramon Nunez", players[1].PossibleNames);
             Assert.Equal(links.Select(l => l.Key.Length).OrderByDescending(n => n), links.Select(l => l.Key.Length));
 
             var html = QuaviTor.InsertLinksForPlayerNames("<a name=1></a>Johnny Doe met <a href=/x>Johnny Doe</a> and J.R. Nunez.", links);

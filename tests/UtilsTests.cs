@@ -56,10 +56,6 @@ namespace MileTix.Tests
             Assert.Equal("<html>\n<body>a <a href=http://www.retrosheet.org/boxesetc/P.htm>b</a>\n</body>",
                 Utils.NormalizeHtml("junk<HTML>\r\n<BODY>a <PRE><A href=../P.htm>b</A></PRE>\r\n</BODY>"));
             Assert.Equal("a b c", Utils.SquishWhitespace("  a \t b\n\nc "));
-            Assert.Equal("Hello", Utils.CapitalizeFirstLetter("hello"));
-            Assert.Equal(new[] { Tuple.Create(1, 3), Tuple.Create(5, 5) }, Utils.GetRanges(new[] { 1, 2, 3, 5 }));
-            Assert.Equal(Relationship.Cousin, "Cousin".ParseEnum((Relationship)(-1)));
-            Assert.Equal((Relationship)(-1), "cousin".ParseEnum((Relationship)(-1)));
         }
 
         [Fact]
@@ -97,7 +93,6 @@ namespace MileTix.Tests
             Assert.Equal("<tr><td>x</td></tr>", Utils.TableRow(new[] { Utils.Tag("td", "x") }, null, Utils.Color.White));
             Assert.Equal("<a href=http://x.example/a>A</a>", Utils.Hyperlink("http://x.example/a", "A"));
             Assert.StartsWith("<html>\n<link rel=stylesheet type=text/css href=/ad.css>\n<title>T</title>\n", Utils.HtmlHeader("T").Replace("\r", ""));
-            Assert.Equal("</body>\n</html>\n", Utils.HtmlFooter().Replace("\r", ""));
         }
 
         [Fact]

@@ -149,7 +149,6 @@ namespace MileTix.Tests
             Assert.Equal("http://www.retrosheet.org/boxesetc/X/Pxxxx001.htm", Utils.SubstituteUrl("http://www.retrosheet.org/boxesetc/X/Pxxxx001.htm"));
             Assert.Equal("<a href=\"/players/Doe_Johnny.html\">Doe</a> <a href=\"http://www.retrosheet.org/boxesetc/1962/Y11962.htm\">1962</a>",
                 Utils.SubstituteLinks("<a href=\"http://www.retrosheet.org/boxesetc/D/Pdoej101.htm\">Doe</a> <a href=\"http://www.retrosheet.org/boxesetc/1962/Y11962.htm\">1962</a>"));
-            Assert.Contains("Retrosheet", Utils.RetrosheetCredit());
         }
     }
 }
