@@ -59,17 +59,20 @@ namespace MileTix
 				{
 					idx = idxPrevious;
 					var idxNextH3 = html.IndexOf( @"<h3>", idxPrevious + 1 );
-					// On the last page "next page" is plain text: no link before the <h3>, no nextUrl.
-					if ( 0 <= idxNextH3 && 0 <= html.IndexOf( "<a href=\"", idxPrevious, idxNextH3 - idxPrevious ) )
+					if ( 0 <= idxNextH3 )
 					{
 						var previousPortion = html.Substring( idxPrevious, idxNextH3 - idxPrevious );
 
 						const string bHref = "<a href=\"";
 						var idxLink = previousPortion.IndexOf( bHref );
-						idxLink += bHref.Length;
-						const string eHref = "\"";
-						var idxLinkEnd = previousPortion.IndexOf( eHref, idxLink );
-						nextUrl = WikipediaBaseUrl + previousPortion.Substring( idxLink, idxLinkEnd - idxLink ).Replace( "&amp;", "&" );
+						// On the last page "next page" is plain text: no link before the <h3>, no nextUrl.
+						if ( 0 <= idxLink )
+						{
+							idxLink += bHref.Length;
+							const string eHref = "\"";
+							var idxLinkEnd = previousPortion.IndexOf( eHref, idxLink );
+							nextUrl = WikipediaBaseUrl + previousPortion.Substring( idxLink, idxLinkEnd - idxLink ).Replace( "&amp;", "&" );
+						}
 					}
 				}
 
