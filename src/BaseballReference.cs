@@ -103,8 +103,17 @@ namespace MileTix
 		{
 			Debug.Assert(Enum.IsDefined(typeof(MLB.Team), team));
 			// The enum name, not its numeric value, is formatted into the URL, for example BOS and
-			// 2004 give /teams/BOS/2004.shtml.
-			return string.Format(TeamSeasonPageUrlFormat, team, year);
+			// 2004 give /teams/BOS/2004.shtml; five clubs go by another code on the site.
+			var code = team.ToString();
+			switch (team)
+			{
+				case MLB.Team.KC: code = "KCR"; break;
+				case MLB.Team.SD: code = "SDP"; break;
+				case MLB.Team.SF: code = "SFG"; break;
+				case MLB.Team.TB: code = "TBR"; break;
+				case MLB.Team.WSH: code = "WSN"; break;
+			}
+			return string.Format(TeamSeasonPageUrlFormat, code, year);
 		}
 
 		// parse strings such as "6-2", return 74
@@ -191,7 +200,7 @@ namespace MileTix
                 return null;
             }
             var trEndPos = html.IndexOf("</tr>", pos);
-            if ((trEndPos < 0) || (pos > theadEndPos)) {
+            if ((trEndPos < 0) || (trEndPos > theadEndPos)) {
                 return null;
             }
             // the table header row - columns are <th>

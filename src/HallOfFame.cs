@@ -121,6 +121,10 @@ namespace MileTix {
             endTag = "</span>";
             var placeStr = Utils.GetTextBetween(html, endPos, startTag, endTag, out endPos);
 
+            // Without a date or a place block there is no birth info to clean.
+            if (dateStr == null || placeStr == null)
+                return null;
+
             // Non-breaking spaces and runs of whitespace become single spaces so place names
             // compare and display consistently.
             placeStr = Utils.ReplaceWhitespace(placeStr.Replace("&nbsp;", " "), ' ');
@@ -128,11 +132,6 @@ namespace MileTix {
             if (placeStr.Contains("<")) {
                 placeStr = Utils.StripHtmlTags(placeStr);
             }
-
-            // The place text is cleaned before this null check, so a missing place string reaches
-            // Replace before a missing date can return null.
-            if (dateStr == null)
-                return null;
 
             // DateTime.Parse uses the current culture, so the data-birth format must parse under
             // it.

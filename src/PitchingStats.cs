@@ -286,10 +286,10 @@ namespace MileTix
 			var battersFaced = ( idx < 0 ? 0 : Utils.Convert( properties[ idx ], 0 ) );
 
 			// Innings arrive as whole innings, a dot, then the extra outs. "7.2" becomes 3 * 7 + 2
-			// = 23 outs. Text with no dot has no second part, so the split cannot be indexed.
+			// = 23 outs. Text with no dot has no extra outs.
 			Debug.Assert( sOutsPitched.Contains( '.' ) );
 			var parts = sOutsPitched.Split( '.' );
-			var outsPitched = 3 * Utils.Convert( parts[ 0 ], 0 ) + Utils.Convert( parts[ 1 ], 0 );
+			var outsPitched = 3 * Utils.Convert( parts[ 0 ], 0 ) + ( parts.Length > 1 ? Utils.Convert( parts[ 1 ], 0 ) : 0 );
 
 			// holds and blown saves are not in this list, so keep them at zero.
 			var holds = 0;

@@ -388,7 +388,8 @@ namespace MileTix
 
 				var parts = tenuresText.Split('-');
 				var firstYearText = parts[0];
-				var lastYearText = parts[1];
+				// A single season has no dash; it starts and ends in the same year.
+				var lastYearText = parts.Length > 1 ? parts[1] : parts[0];
 				var firstYear = Utils.Convert(firstYearText, 0);
 				var lastYear = Utils.Convert(lastYearText, 0);
 				if (teamCode.Contains("/"))
@@ -835,6 +836,8 @@ namespace MileTix
 				{
 					if (relatives == null) relatives = new List<Relative>();
 					int linkPos = Utils.IgnoreCaseIndexOf(block, "<");
+					// A segment with no link, such as an empty one after a trailing ';', names no one.
+					if (linkPos < 0) continue;
 					var text1 = block.Substring(0, linkPos).Trim();
 					if (text1.ToLowerInvariant().EndsWith(" of"))
 					{

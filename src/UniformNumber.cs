@@ -45,7 +45,7 @@ public class UniformNumber {
     /// sorted by number and then by first year.
     /// </summary>
     public static IList<UniformNumber> Combine(IEnumerable<UniformNumber> uniformNumbers, MLB.Team team) {
-        List<UniformNumber> teamUniformNumbers = uniformNumbers.Where(u => u.Team == team).OrderBy(u => u.Number).ThenBy(u => u.FromYear).ToList();
+        List<UniformNumber> teamUniformNumbers = uniformNumbers.Where(u => u.Team == team).Select(u => u.CloneMe()).OrderBy(u => u.Number).ThenBy(u => u.FromYear).ToList();
         // Null when the team has no entries; the loop below then does not run and an empty list is
         // returned.
         UniformNumber lastUniformNumber = teamUniformNumbers.FirstOrDefault();
@@ -54,8 +54,7 @@ public class UniformNumber {
             UniformNumber uniformNumber = teamUniformNumbers[i];
 
             if (uniformNumber.Number == lastUniformNumber.Number && uniformNumber.FromYear == lastUniformNumber.ToYear + 1) {
-                // Changes the caller's own UniformNumber, since the list holds the input objects
-                // and not copies.
+                // The list holds copies, so the caller's own UniformNumber objects stay as they were.
                 lastUniformNumber.ToYear = uniformNumber.ToYear;
                 teamUniformNumbers.RemoveAt(i);
                 // Steps back after removing so the next entry, which has moved into this slot, is

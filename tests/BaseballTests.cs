@@ -98,6 +98,7 @@ namespace MileTix.Tests
             var combined = UniformNumber.Combine(numbers, MLB.Team.HOU);
             Assert.Equal(new[] { "2001-2001 HOU #7", "2001-2004 HOU #12", "2007-2007 HOU #12" }, combined.Select(u => u.ToString()));
             Assert.Empty(UniformNumber.Combine(numbers, MLB.Team.SEA));
+            Assert.Equal("2001-2002 HOU #12", numbers[2].ToString());
         }
 
         [Fact]

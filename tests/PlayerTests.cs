@@ -78,6 +78,15 @@ namespace MileTix.Tests
             Assert.Null(player.PitchingStats[0].OpposingBatterStats);
             Assert.Equal(new[] { "2003 NYY Outfield 330 0", "2004 HOU Pitcher 541 1", "2005 HOU Pitcher 605 2", "2005 HOU LeftField 9 0" },
                 player.FieldingStats.Select(s => s.Year + " " + s.Team + " " + s.Position + " " + s.OutsPlayed + " " + s.Pickoffs));
+
+            // A trailing ';' after the relatives, a one-season number and a blank innings cell.
+            player = Pages.Player(Pages.PlayerHtml.Replace("Jim Doe</a></p>", "Jim Doe</a>;</p>")
+                .Replace("data-tip=\"2004-2004 HOU\"", "data-tip=\"2004 HOU\"").Replace("<td>180.1</td><td>170</td>", "<td></td><td>170</td>"));
+            Assert.Equal(3, player.Relatives.Count);
+            Assert.Equal("2004-2004 HOU #44", player.UniformNumbers[1].ToString());
+            Assert.Equal(0, player.PitchingStats[0].OutsPitched);
+            int end;
+            Assert.Null(BaseballReference.ParseTableHeaders("<thead><tr><th>Year</th></thead><tbody><tr><td>2004</td></tr>", 0, out end));
         }
 
         [Fact]
@@ -111,6 +120,7 @@ namespace MileTix.Tests
             Assert.Equal(MLB.Team.NYY, stats.Single().Team);
             Assert.Equal(2004, stats[0].Year);
             Assert.Null(YearTeamBattingStats.FromBaseballReferencePlayerPage("<h2>Standard Pitching</h2>"));
+            Assert.Empty(YearTeamBattingStats.FromBaseballReferencePlayerPage("<h2>Standard Batting</h2><table><tbody>\n" + row.Replace("<td>NYA</td>", "<td>XYZ</td>") + "\n</tbody></table>"));
         }
 
         [Fact]
@@ -144,6 +154,7 @@ namespace MileTix.Tests
                 + TeamTable("Team Fielding", "smibo01", "roeja01");
             TestDirectory.Write(BaseballReference.FileCache.GetLocalReadPath(BaseballReference.GetTeamSeasonPageUrl(MLB.Team.HOU, 2004)), page);
 
+            Assert.Equal("http://www.baseball-reference.com/teams/WSN/2010.shtml", BaseballReference.GetTeamSeasonPageUrl(MLB.Team.WSH, 2010));
             var season = Season.FromBaseballReference(MLB.Team.HOU, 2004);
             Assert.Equal("2004 Houston Astros", season.ToString());
             Assert.Equal(new[] { "Jake Roe", "Bob Smith" }, season.Players.Select(p => p.CommonName));
@@ -176,6 +187,7 @@ namespace MileTix.Tests
             var birth = BirthInfo.FromBaseballReferenceHtml("<span itemprop=\"birthDate\" id=\"necro-birth\" data-birth=\"1960-02-29\">Feb 29</span> in <a href=\"/x\">Ponce</a>,&nbsp;Puerto Rico</span>", 0, out end);
             Assert.Equal(new DateTime(1960, 2, 29), birth.DateOfBirth);
             Assert.Equal("Ponce, Puerto Rico", birth.PlaceOfBirth);
+            Assert.Null(BirthInfo.FromBaseballReferenceHtml("<p>no birth</p>", 0, out end));
             Assert.Equal("AU", BirthInfo.AbbreviateCountry("Australia"));
             Assert.Equal("Texas", BirthInfo.AbbreviateCountry("Texas"));
 
