@@ -604,7 +604,7 @@ namespace MileTix
                     break;
                 case "ny-a":
                 case "nya":
-                    if (year >= HighlandersBecomeYankees)
+                    if (year >= OriolesIMoveToNewYork)
                         teamID = Team.NYY;
                     break;
                 case "new york highlanders":

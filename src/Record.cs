@@ -85,7 +85,7 @@ namespace MileTix
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return HashCode.Combine(Wins, Losses, Ties, RunsScored, RunsAgainst);
         }
 
         /// <summary>

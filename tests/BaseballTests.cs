@@ -110,6 +110,7 @@ namespace MileTix.Tests
             Assert.Equal("Houston: 60-45-1", record.ToString());
             Assert.True(record == new Record(60, 45, 1, 470, 410));
             Assert.True(record != new Record(60, 45));
+            Assert.Single(new HashSet<Record> { record, new Record("Other", 60, 45, 1, 470, 410) });
             Assert.Equal(5.5, Record.GamesBehind(new Record(60, 45), new Record(55, 51)));
             Assert.Equal("<td align=right><b>106</b></td>|", record.ToHtml("|", true).Substring(0, 32));
             Assert.Contains("<td align=right>.571</td>", record.ToHtml());

@@ -39,6 +39,7 @@ namespace MileTix.Tests
             Assert.Equal(MLB.Team.HOU, MLB.GetTeamCode("Colts", 1963));
             Assert.Equal(MLB.Team.CHC, MLB.GetTeamCode("Colts", 1895));
             Assert.Equal(MLB.InvalidTeam, MLB.GetTeamCode("Sounds", 2000));
+            Assert.Equal(MLB.Team.NYY, MLB.GetTeamCode("NYA", 1905));
             Assert.Equal(1962, MLB.InauguralYear(MLB.Team.HOU));
             Assert.Equal(MLB.Division.NLC, MLB.ToDivision(MLB.Team.HOU, 2012));
             Assert.Equal(MLB.Division.ALW, MLB.ToDivision(MLB.Team.HOU, 2013));
