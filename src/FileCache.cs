@@ -61,8 +61,8 @@ namespace MileTix
                     Trace.WriteLine(string.Format("Writing {0}", localReadPath));
                     // Downloads always go to the read cache, even on a read-only cache.
                     Utils.WriteFile(localReadPath, result);
-                    // delete any writecache for readcache
-                    if (File.Exists(localWritePath)) {
+                    // delete any writecache for readcache; a read-only cache leaves it alone
+                    if (!IsReadOnly && File.Exists(localWritePath)) {
                         Trace.WriteLine(string.Format("Deleting {0}", localWritePath));
                         File.Delete(localWritePath);
                     }

@@ -28,7 +28,7 @@ namespace MileTix
             var bytes = new byte[2048];
             // FileMode.Open throws if the local file is missing; the assert above only runs in
             // debug builds.
-            using (var file = new FileStream(localPath, FileMode.Open))
+            using (var file = new FileStream(localPath, FileMode.Open, FileAccess.Read))
             {
                 using (var stream = request.GetRequestStream())
                 {
@@ -62,10 +62,9 @@ namespace MileTix
             catch (WebException ex)
             {
                 response = (FtpWebResponse)ex.Response;
-                // ex.Response is null when no FTP reply came back (for example a DNS or connection
-                // failure), and this line then throws NullReferenceException instead of the
-                // WebException.
-                if (response.StatusCode == FtpStatusCode.ActionNotTakenFileUnavailable)
+                // ex.Response may be null when no FTP reply came back (for example a DNS or
+                // connection failure); the WebException is then rethrown.
+                if (response?.StatusCode == FtpStatusCode.ActionNotTakenFileUnavailable)
                 {
                     // Only the "file unavailable" reply counts as a normal false; every other FTP
                     // error is rethrown.
@@ -75,6 +74,10 @@ namespace MileTix
                 {
                     throw ex;
                 }
+            }
+            finally
+            {
+                response?.Close();
             }
             return result;
         }
@@ -97,7 +100,7 @@ namespace MileTix
             {
                 response = (FtpWebResponse)ex.Response;
                 // A missing source file gives false; other failures propagate.
-                if (response.StatusCode == FtpStatusCode.ActionNotTakenFileUnavailable)
+                if (response?.StatusCode == FtpStatusCode.ActionNotTakenFileUnavailable)
                 {
                     result = false;
                 }
@@ -105,6 +108,10 @@ namespace MileTix
                 {
                     throw ex;
                 }
+            }
+            finally
+            {
+                response?.Close();
             }
             return result;
         }
@@ -126,7 +133,7 @@ namespace MileTix
                 response = (FtpWebResponse)ex.Response;
                 // A file that is already gone gives false rather than an exception, so callers can
                 // delete without checking first.
-                if (response.StatusCode == FtpStatusCode.ActionNotTakenFileUnavailable)
+                if (response?.StatusCode == FtpStatusCode.ActionNotTakenFileUnavailable)
                 {
                     result = false;
                 }
@@ -134,6 +141,10 @@ namespace MileTix
                 {
                     throw ex;
                 }
+            }
+            finally
+            {
+                response?.Close();
             }
             return result;
         }

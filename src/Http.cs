@@ -13,16 +13,20 @@ namespace MileTix
         public static string ReadFile(string url) {
             Debug.Assert(url != null);
             string result = null;
-            // Retries up to 3 times while result is null, but an exception from OpenRead ends the
-            // loop at once, so a thrown error is never retried.
+            // Tries up to 3 times; a web error is traced and retried, and the last one is thrown.
             for (var retries = 0; result == null && retries < MaxRetries; retries++) {
 				var client = new WebClient();
 				// Reload bypasses the local HTTP cache so every call fetches the server's current
 				// copy.
 				client.CachePolicy = new System.Net.Cache.RequestCachePolicy(System.Net.Cache.RequestCacheLevel.Reload);
-				// The body is always decoded as UTF-8, whatever charset the server declares.
-				using (var reader = new StreamReader(client.OpenRead(url), Encoding.GetEncoding("utf-8"))) {
-					result = reader.ReadToEnd();
+				try {
+					// The body is always decoded as UTF-8, whatever charset the server declares.
+					using (var reader = new StreamReader(client.OpenRead(url), Encoding.GetEncoding("utf-8"))) {
+						result = reader.ReadToEnd();
+					}
+				}
+				catch (WebException ex) when (retries + 1 < MaxRetries) {
+					Trace.WriteLine(string.Format("Exception: {0}", ex.Message));
 				}
             }
             return result;

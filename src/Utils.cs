@@ -1751,8 +1751,10 @@ namespace MileTix
 				Console.WriteLine( "Reading: " + url );
 				var wc = new WebClient();
 				wc.CachePolicy = new RequestCachePolicy( RequestCacheLevel.Reload );
-				var sr = new StreamReader( wc.OpenRead( url ), System.Text.Encoding.GetEncoding("utf-8") );
-				str = NormalizeHtml( sr.ReadToEnd() );
+				using( var sr = new StreamReader( wc.OpenRead( url ), System.Text.Encoding.GetEncoding("utf-8") ) )
+				{
+					str = NormalizeHtml( sr.ReadToEnd() );
+				}
 				// The pause happens only after a network fetch, so cache hits are not slowed down.
 				System.Threading.Thread.Sleep( delayAfter );   // Be nice!
 				// The prefix check is made on a lowercased copy; the cache file name was already

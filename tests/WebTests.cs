@@ -5,6 +5,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace MileTix.Tests
@@ -14,6 +15,15 @@ namespace MileTix.Tests
         static string FileUri(string path)
         {
             return new Uri(Path.GetFullPath(path)).AbsoluteUri;
+        }
+
+        static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
         }
 
         [Fact]
@@ -47,15 +57,33 @@ namespace MileTix.Tests
             Assert.Equal(0, readOnly.WriteFile("a/page.bin", new byte[] { 1 }));
             Assert.Null(readOnly.GetLocalWritePath("a/page.html"));
             Assert.Equal("second", readOnly.ReadFile("a/page.html"));
+            TestDirectory.Write("fc/write/a/page.html", "edited");
+            Assert.Equal("second", new FileCache("fc/read", "fc/write", FileUri("fc/http"), true).ReadFile("a/page.html", true));
+            Assert.Equal("edited", File.ReadAllText("fc/write/a/page.html"));
         }
 
         [Fact]
-        public void WebReadsTakeLocalFilesAndTheRetrosheetCache()
+        public async Task WebReadsTakeLocalFilesAndTheRetrosheetCache()
         {
             var uri = FileUri(TestDirectory.Write("web/ñ.html", "Año 1962"));
             Assert.Equal("Año 1962", Http.ReadFile(uri));
             Assert.Equal(Encoding.UTF8.GetBytes("Año 1962"), Http.ReadFileBinary(uri).ToArray());
             Assert.Throws<WebException>(() => Http.ReadFile(FileUri("web/missing.html")));
+            var root = "http://127.0.0.1:" + FreePort() + "/";
+            using (var server = new HttpListener())
+            {
+                server.Prefixes.Add(root);
+                server.Start();
+                var serving = Task.Run(() =>
+                {
+                    var failed = server.GetContext();
+                    failed.Response.StatusCode = 503;
+                    failed.Response.Close();
+                    server.GetContext().Response.Close(Encoding.UTF8.GetBytes("on retry"), false);
+                });
+                Assert.Equal("on retry", Http.ReadFile(root + "page"));
+                await serving;
+            }
 
             var url = "http://www.retrosheet.org/boxesetc/1962/Y11962.htm";
             Assert.Equal("F:\\www.retrosheet.org" + Path.DirectorySeparatorChar + "boxesetc" + Path.DirectorySeparatorChar + "1962"
@@ -72,10 +100,8 @@ namespace MileTix.Tests
         public void FtpUploadsChecksRenamesAndDeletes()
         {
             var dir = Directory.CreateDirectory(Path.Combine(TestDirectory.Root, "ftproot")).FullName;
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
+            var port = FreePort();
+            var root = "ftp://127.0.0.1:" + port + "/";
             using (var server = Process.Start(new ProcessStartInfo("/usr/bin/python3", "-m pyftpdlib -i 127.0.0.1 -p " + port + " -w -d " + dir)
                 { RedirectStandardError = true, RedirectStandardOutput = true }))
             {
@@ -86,7 +112,6 @@ namespace MileTix.Tests
                         try { using (new TcpClient("127.0.0.1", port)) break; }
                         catch (SocketException) when (tries < 100) { System.Threading.Thread.Sleep(100); }
                     }
-                    var root = "ftp://127.0.0.1:" + port + "/";
                     var local = TestDirectory.Write("ftp/upload.txt", "to the site");
                     Assert.True(Ftp.UploadFile(local, root + "page.txt"));
                     Assert.Equal("to the site", File.ReadAllText(Path.Combine(dir, "page.txt")));
@@ -105,6 +130,10 @@ namespace MileTix.Tests
                     server.WaitForExit();
                 }
             }
+            // With no server there is no FTP reply, and the connection error comes through.
+            Assert.Throws<WebException>(() => Ftp.FileExists(root + "page.txt"));
+            Assert.Throws<WebException>(() => Ftp.RenameFile(root + "page.txt", "again.txt"));
+            Assert.Throws<WebException>(() => Ftp.DeleteFile(root + "page.txt"));
         }
 
         static string CategoryPage(string previous, string next, params string[] names)
