@@ -335,13 +335,14 @@ namespace MileTix
             var sb = new StringBuilder();
 
             // Birthplace is split on commas. With three parts (city, state, country) the state is
-            // dropped, leaving city and country.
-            var places = player.BirthInfo.PlaceOfBirth.Split(',').Select(s => s.Trim()).ToList();
+            // dropped, leaving city and country; with one part (or no birth info) the second is empty.
+            var places = (player.BirthInfo?.PlaceOfBirth ?? string.Empty).Split(',').Select(s => s.Trim()).ToList();
             if (places.Count == 3) //	city, state, country (may be diplomatic)
                 places.RemoveAt(1);
+            if (places.Count == 1)
+                places.Add(string.Empty);
 
-            // Known country names are shortened to their codes. This assumes at least two parts
-            // after the split, because places[1] is read unconditionally.
+            // Known country names are shortened to their codes.
             var place_part = PlaceTable.FirstOrDefault(place => place.Item1.ToLower() == places[1].ToLower());
             if (place_part != null)
                 places[1] = place_part.Item2;
@@ -351,7 +352,7 @@ namespace MileTix
                 player.QuaviTorId, player.CommonName);
             sb.Append(GenerateTableDatum(GetPlayerMainPositionCodes(player, team)));
             sb.Append(GenerateTableDatum(GetPlayerYearRanges(player, MLB.Team.HOU)));
-            sb.Append(GenerateTableDatum(FormatPlayerDate(player.BirthInfo.DateOfBirth)));
+            sb.Append(GenerateTableDatum(player.BirthInfo == null ? string.Empty : FormatPlayerDate(player.BirthInfo.DateOfBirth)));
             sb.Append(GenerateTableDatum(places[0]));
             sb.Append(GenerateTableDatum(places[1]));
             sb.AppendLine("</tr>");
@@ -501,7 +502,12 @@ namespace MileTix
         {
             var filePath = GetPlayerPhotosPageFileName(player);
             var text = GeneratePlayerPhotosPage(player);
-            FileCache.WriteFile(filePath, text, false, "utf-8");
+
+            if (text != null)
+            {
+                FileCache.WriteFile(filePath, text, false, "utf-8");
+            }
+
             return text;
         }
 
@@ -879,11 +885,11 @@ namespace MileTix
             {
                 sb.AppendLine(string.Format("&nbsp;<a class=bannerlink href=/players/p/timeline/{0}.html target=frame>Timeline</a>&nbsp;", player.QuaviTorId));
             }
-            if (player.Photos != null)
+            if (player.Photos != null && player.Photos.Any())
             {
                 sb.AppendLine(string.Format("&nbsp;<a class=bannerlink href=/players/p/photos/{0}.html target=frame>Photos</a>&nbsp;", player.QuaviTorId));
             }
-            if (player.TradingCards != null)
+            if (player.TradingCards != null && player.TradingCards.Any())
             {
                 sb.AppendLine(string.Format("&nbsp;<a class=bannerlink href=/players/p/cards/{0}.html target=frame>Cards</a>&nbsp;", player.QuaviTorId));
             }
@@ -973,7 +979,7 @@ namespace MileTix
             sb.AppendLine("<td valign=top>");
             sb.AppendLine("<font class=+1>");
             sb.AppendLine(string.Format("<b>Position:</b> {0} &nbsp;&nbsp;&nbsp;&nbsp;", positions));
-            sb.AppendLine(string.Format("<b>Born:</b> {0:MMM d, yyyy} &nbsp;&nbsp;&nbsp;&nbsp;", player.BirthInfo.DateOfBirth));
+            sb.AppendLine(string.Format("<b>Born:</b> {0:MMM d, yyyy} &nbsp;&nbsp;&nbsp;&nbsp;", player.BirthInfo?.DateOfBirth));
             sb.AppendLine(string.Format("<b>Bats:</b> {0} &nbsp;&nbsp;&nbsp;&nbsp;", player.Bats));
             sb.AppendLine(string.Format("<b>Throws:</b> {0}</font>", player.Throws));
             sb.AppendLine("<p class=bio>");

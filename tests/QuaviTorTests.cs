@@ -31,6 +31,9 @@ namespace MileTix.Tests
         public void RosterAndPlayerPagesAreWrittenThroughTheWriteCache()
         {
             var players = Players();
+            players[0].Photos = new List<string>();
+            players[1].BirthInfo = null;
+            players[2].BirthInfo.PlaceOfBirth = "Havana";
             Assert.Equal("2004-05", QuaviTor.GetPlayerYearRanges(players[0], MLB.Team.HOU));
             Assert.Equal("", QuaviTor.GetPlayerYearRanges(players[2], MLB.Team.HOU));
             Assert.Equal("2003", QuaviTor.GetPlayerYearRanges(players[0], MLB.Team.NYY));
@@ -40,8 +43,8 @@ namespace MileTix.Tests
             QuaviTor.WritePlayerRoster(players);
             var roster = Written("players/roster.html");
             Assert.Contains("<tr bgcolor=#ffffff><td align=left><a href=/players/Doe_Johnny.html target=_top>Johnny Doe</a></td><td>P</td><td>2004-05</td><td>Apr 1, 1975</td><td>Houston</td><td>TX</td></tr>", roster);
-            Assert.Contains("<a href=/players/Nunez_JR.html target=_top>J.R. Núñez</a></td><td>P</td><td>2004-05</td>", roster);
-            Assert.Contains("<a href=/players/Smith_Bob.html target=_top>Bob Smith</a></td><td>PH</td><td></td>", roster);
+            Assert.Contains("<a href=/players/Nunez_JR.html target=_top>J.R. Núñez</a></td><td>P</td><td>2004-05</td><td></td><td></td><td></td></tr>", roster);
+            Assert.Contains("<a href=/players/Smith_Bob.html target=_top>Bob Smith</a></td><td>PH</td><td></td><td>Apr 1, 1975</td><td>Havana</td><td></td></tr>", roster);
             Assert.Contains("<td><a href=aaarostern.html>N</a></td>", roster);
             Assert.True(roster.IndexOf("Doe_Johnny") < roster.IndexOf("Nunez_JR") && roster.IndexOf("Nunez_JR") < roster.IndexOf("Smith_Bob"));
             var rosterN = Written("players/aaarostern.html");
@@ -54,6 +57,9 @@ namespace MileTix.Tests
             Assert.Contains("<frame src=/players/p/top/Doe_Johnny.html", Written("players/Doe_Johnny.html"));
             Assert.Contains("<font class=bannername>J.R. Núñez&nbsp;&nbsp;</font>", Written("players/p/top/Nunez_JR.html"));
             Assert.Contains("/players/p/timeline/Doe_Johnny.html target=frame>Timeline", Written("players/p/top/Doe_Johnny.html"));
+            Assert.DoesNotContain("Photos", Written("players/p/top/Doe_Johnny.html"));
+            Assert.False(File.Exists(QuaviTor.FileCache.GetLocalWritePath("players/p/photos/Doe_Johnny.html")));
+            Assert.Contains("<b>Born:</b>  &nbsp;", Written("players/p/general/Nunez_JR.html"));
             var general = Written("players/p/general/Doe_Johnny.html");
             Assert.Contains("<b>Position:</b> P ", general);
             Assert.Contains("<b>Born:</b> Apr 1, 1975", general);
