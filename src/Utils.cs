@@ -26,8 +26,10 @@ namespace MileTix
 		public static readonly IDictionary<string,string> HtmlEntityToString 
 			= new Dictionary<string,string>( StringComparer.InvariantCultureIgnoreCase )
 			{
-				{ "&quot;", "\"" }, { "&amp;", "&" }, { "&apos;", "'" }
+				{ "&quot;", "\"" }, { "&apos;", "'" }
 			  , { "&lt;", "<" }, { "&gt;", ">" }, { "&nbsp;", " " }
+			  // "&amp;" goes last, so the entity it reveals in "&amp;lt;" stays as text
+			  , { "&amp;", "&" }
 			};
 
 		/// <summary>
@@ -616,8 +618,8 @@ namespace MileTix
 
 
 		/// <summary>
-		/// Copies properties of <paramref name="source"/> to <paramref name="destination"/>, assuming
-		/// compatible types.
+		/// Copies properties of <paramref name="source"/> to <paramref name="destination"/>, of the same
+		/// type or a subclass.
 		/// </summary>
 		public static void CopyPropertiesTo( this object source, object destination )
 		{
@@ -639,9 +641,9 @@ namespace MileTix
 				{
 					continue;
 				}
-				else if(    typeSrc == typeDest && null != ( targetProperty = typeDest.GetProperty( srcProp.Name ) ) 
+				else if(    typeSrc.IsAssignableFrom( typeDest ) && null != ( targetProperty = typeDest.GetProperty( srcProp.Name ) ) 
 						 && targetProperty.CanWrite && ( targetProperty.GetSetMethod( true ) == null || !targetProperty.GetSetMethod( true ).IsPrivate ) 
-						 && ( targetProperty.GetSetMethod().Attributes & MethodAttributes.Static ) == 0 
+						 && ( targetProperty.GetSetMethod( true ).Attributes & MethodAttributes.Static ) == 0 
 						 && targetProperty.PropertyType.IsAssignableFrom( srcProp.PropertyType ) 
 						 && ( targetProperty.PropertyType.IsValueType || null != srcProp.GetValue( source, null ) ) )
 				{
@@ -674,7 +676,7 @@ namespace MileTix
 				}
 				else if(    typeSrc == typeDest && null != ( targetProperty = typeDest.GetProperty( srcProp.Name ) ) 
 						 && targetProperty.CanWrite && ( targetProperty.GetSetMethod( true ) == null || !targetProperty.GetSetMethod( true ).IsPrivate ) 
-						 && ( targetProperty.GetSetMethod().Attributes & MethodAttributes.Static ) == 0 
+						 && ( targetProperty.GetSetMethod( true ).Attributes & MethodAttributes.Static ) == 0 
 						 && targetProperty.PropertyType.IsAssignableFrom( srcProp.PropertyType ) 
 						 && ( targetProperty.PropertyType.IsValueType || null != srcProp.GetValue( source, null ) ) 
 						 && ( targetProperty.PropertyType.IsValueType || null == targetProperty.GetValue( destination, null ) ) )
@@ -1795,7 +1797,7 @@ namespace MileTix
 		public static string GetAcronym( string str )
 		{
 			var sb = new StringBuilder();
-			if( !string.IsNullOrEmpty( str ) )
+			if( !string.IsNullOrWhiteSpace( str ) )
 			{
 				var words = SquishWhitespace( str ).Split( ' ' );
 				foreach( var word in words )
@@ -2447,7 +2449,7 @@ namespace MileTix
 				else if(    (      null != ( targetProperty = typeDest.GetProperty( srcProp.Name ) ) 
 				             && targetProperty.CanWrite 
 				             && ( targetProperty.GetSetMethod( true ) == null || !targetProperty.GetSetMethod( true ).IsPrivate ) 
-				             && ( targetProperty.GetSetMethod().Attributes & MethodAttributes.Static ) == 0 
+				             && ( targetProperty.GetSetMethod( true ).Attributes & MethodAttributes.Static ) == 0 
 							 && targetProperty.PropertyType.IsAssignableFrom( srcProp.PropertyType ) 
 							 && ( !typeSrc.IsByRef || null != ( nullableSourceValue = srcProp.GetValue( source, null ) )  ) )
 				)

@@ -51,6 +51,8 @@ namespace MileTix.Tests
             Assert.True(Utils.ContainsDiacritics("José"));
             Assert.Equal(3, Utils.IndexOfDiacritic("José"));
             Assert.Equal("Quotes \" & <tag> & &AMP;", Utils.SubstituteForHtmlEntities("Quotes &quot; &amp; &lt;tag&gt; &amp; &AMP;"));
+            Assert.Equal("&lt;b&gt;", Utils.SubstituteForHtmlEntities("&amp;lt;b&amp;gt;"));
+            Assert.Equal("", Utils.GetAcronym(" \t "));
             Assert.Equal("x", Utils.RemoveTagsNonInclusive("<pre>x</pre>", "pre"));
             Assert.Equal("x", Utils.RemoveTagsNonInclusive("<b><b>x</b></b>", "b"));
             Assert.Equal("<html>\n<body>a <a href=http://www.retrosheet.org/boxesetc/P.htm>b</a>\n</body>",
@@ -110,6 +112,11 @@ namespace MileTix.Tests
             public string Team { get; set; }
             public string Fixed { get; private set; }
             public string ReadOnly { get { return "r"; } }
+            public string Note { get; internal set; }
+        }
+
+        class RookieCard : Card
+        {
         }
 
         class OtherCard
@@ -121,10 +128,10 @@ namespace MileTix.Tests
         [Fact]
         public void PropertiesCopyByTheirRules()
         {
-            var source = new Card { Name = "A", Number = 5, Team = null };
+            var source = new Card { Name = "A", Number = 5, Team = null, Note = "n" };
             var target = new Card { Name = "B", Number = 1, Team = "HOU" };
             source.CopyPropertiesTo(target);
-            Assert.Equal(new object[] { "A", 5, "HOU" }, new object[] { target.Name, target.Number, target.Team });
+            Assert.Equal(new object[] { "A", 5, "HOU", "n" }, new object[] { target.Name, target.Number, target.Team, target.Note });
 
             target = new Card { Name = "B", Team = null };
             new Card { Name = "A", Number = 7, Team = "SEA" }.CopyPropertiesOverNullProperties(target);
@@ -135,6 +142,9 @@ namespace MileTix.Tests
             Assert.Equal("A", target.Name);
             new OtherCard { Name = "X" }.CopyPropertiesTo(target);
             Assert.Equal("A", target.Name);
+            var rookie = new RookieCard();
+            rookie.CopyPropertiesFrom(source);
+            Assert.Equal("A", rookie.Name);
 
             var other = new OtherCard();
             source.CopyProperties(other);
