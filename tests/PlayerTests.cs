@@ -79,12 +79,14 @@ namespace MileTix.Tests
             Assert.Equal(new[] { "2003 NYY Outfield 330 0", "2004 HOU Pitcher 541 1", "2005 HOU Pitcher 605 2", "2005 HOU LeftField 9 0" },
                 player.FieldingStats.Select(s => s.Year + " " + s.Team + " " + s.Position + " " + s.OutsPlayed + " " + s.Pickoffs));
 
-            // A trailing ';' after the relatives, a one-season number and a blank innings cell.
+            // A trailing ';' after the relatives, a one-season number, a blank innings cell and a
+            // pitching row of an unknown team, which is skipped.
             player = Pages.Player(Pages.PlayerHtml.Replace("Jim Doe</a></p>", "Jim Doe</a>;</p>")
-                .Replace("data-tip=\"2004-2004 HOU\"", "data-tip=\"2004 HOU\"").Replace("<td>180.1</td><td>170</td>", "<td></td><td>170</td>"));
+                .Replace("data-tip=\"2004-2004 HOU\"", "data-tip=\"2004 HOU\"").Replace("<td>180.1</td><td>170</td>", "<td></td><td>170</td>")
+                .Replace("2005</th><td>30</td><td>HOU</td><td>NL</td><td>12</td>", "2005</th><td>30</td><td>XYZ</td><td>NL</td><td>12</td>"));
             Assert.Equal(3, player.Relatives.Count);
             Assert.Equal("2004-2004 HOU #44", player.UniformNumbers[1].ToString());
-            Assert.Equal(0, player.PitchingStats[0].OutsPitched);
+            Assert.Equal(new[] { "2004 0" }, player.PitchingStats.Select(s => s.Year + " " + s.OutsPitched));
             int end;
             Assert.Null(BaseballReference.ParseTableHeaders("<thead><tr><th>Year</th></thead><tbody><tr><td>2004</td></tr>", 0, out end));
         }
