@@ -164,7 +164,7 @@ namespace MileTix
 
         public static string HtmlHeader()
         {
-            return HtmlHeader((string)null);
+            return HtmlHeader(null);
         }
         public static string LabeledHtmlHeader(string label, string separator)
         {
@@ -182,7 +182,7 @@ namespace MileTix
 
         public static string LabeledHtmlHeader(string label)
         {
-            return LabeledHtmlHeader(label, (string)null);
+            return LabeledHtmlHeader(label, null);
         }
 
         /// <summary>
@@ -208,7 +208,7 @@ namespace MileTix
 
         public string ToHtml()
         {
-            return ToHtml((string)null);
+            return ToHtml(null);
         }
 
         /// <summary>
