@@ -172,9 +172,9 @@ namespace MileTix
         public static string FormatInningsFromOuts(this int outs)
         {
             // Integer division gives whole innings and the remainder gives thirds, so 10 outs
-            // shows as 3.1 and 11 outs as 3.2, never 3.33. The literal 3 here must stay equal to
-            // OutsPerHalfInning. Negative outs give a negative remainder, such as -1.-1 for -4.
-            return $"{outs / 3:N0}{DecimalPoint}{outs % 3}";
+            // shows as 3.1 and 11 outs as 3.2, never 3.33. Negative outs give a negative
+            // remainder, such as -1.-1 for -4.
+            return $"{outs / OutsPerHalfInning:N0}{DecimalPoint}{outs % OutsPerHalfInning}";
         }
         
         /// <summary>

@@ -710,7 +710,7 @@ namespace MileTix
                 // If the digits do not convert, the year becomes 0. The check below then drops
                 // that row instead of storing it under year 0.
                 int yearNumber = Utils.Convert<int>(yearDigits, 0);
-                if (yearNumber < 1876)  // Baseball began in 1876
+                if (yearNumber < MLB.NationalLeagueInauguralYear)  // Baseball began in 1876
                 {
                     continue;
                 }
@@ -911,7 +911,7 @@ namespace MileTix
                 }
 
                 int year = Utils.Convert<int>(cells[0], 0);
-                if (year < 1876)  // Baseball began in 1876
+                if (year < MLB.NationalLeagueInauguralYear)  // Baseball began in 1876
                 {
                     continue;
                 }

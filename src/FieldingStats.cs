@@ -60,7 +60,7 @@ public class FieldingStats {
     /// Innings as a fraction of outs, so 20 outs gives 6.666..., not the 6.2 shown by
     /// FormattedInningsPlayed.
     /// </summary>
-    public float InningsPlayed { get  { return (float)OutsPlayed / 3; } }
+    public float InningsPlayed { get  { return (float)OutsPlayed / Baseball.OutsPerHalfInning; } }
 
     public string FormattedInningsPlayed { get  { return (Position == Baseball.Position.DesignatedHitter) ? "--" : Baseball.FormatInningsFromOuts(OutsPlayed); } }
     public string FormattedPutouts { get  { return (Position == Baseball.Position.DesignatedHitter) ? "--" : Utils.Format(Putouts); } }
@@ -172,7 +172,7 @@ public class FieldingStats {
         // still throws.
         properties = properties.Select(p => p.Trim()).Select(p => (p.Length == 0) ? "0" : p).ToList();
         int pos = legend.IndexOf("Pos");
-        Baseball.Position position = (pos < 0) ? (Baseball.Position)(-1) : Baseball.ParsePosition(properties[pos]);
+        Baseball.Position position = (pos < 0) ? Baseball.InvalidPosition : Baseball.ParsePosition(properties[pos]);
         int g = legend.IndexOf("G");
         int gamesPlayed = (g < 0) ? 0 : Int32.Parse(properties[g]);
         int gs = legend.IndexOf("GS");
@@ -186,7 +186,7 @@ public class FieldingStats {
         // outs. A value with no dot is left as 0 outs.
         if (inn >= 0 && properties[inn].Contains(".")) {
             string[] innings = properties[inn].Split(new char[] {'.'});
-            outsPlayed = 3 * Int32.Parse(innings[0]) + Int32.Parse(innings[1]);
+            outsPlayed = Baseball.OutsPerHalfInning * Int32.Parse(innings[0]) + Int32.Parse(innings[1]);
             }
 
         int po = legend.IndexOf("PO");

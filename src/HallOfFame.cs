@@ -381,7 +381,7 @@ namespace MileTix {
             string html = null;
             // Years before 1962 never link to game pages; later dates link only when a matching
             // game file exists.
-            if (Date.Year < 1962) {
+            if (Date.Year < MLB.Colt45sInauguralYear) {
                 html = GetDayOfYearString();
             }
             else {
@@ -417,7 +417,7 @@ namespace MileTix {
 
         private string GetYearHtml() {
             // Year pages are linked from 1962 on, matching the cutoff used for day links.
-            return Date.Year < 1962 ? 
+            return Date.Year < MLB.Colt45sInauguralYear ? 
                         Date.Year.ToString() : 
                         string.Format("<a class=player href=/history/{0}>{0}</a>", Date.Year);
         }

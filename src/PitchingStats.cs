@@ -92,7 +92,7 @@ namespace MileTix
 		/// Float form of the outs total; 22 outs gives about 7.333, not the 7.1 shown on a box
 		/// score.
 		/// </summary>
-		public float InningsPitched { get { return ( OutsPitched / 3f ); } }
+		public float InningsPitched { get { return ( (float)OutsPitched / Baseball.OutsPerHalfInning ); } }
 		public string FormattedInningsPitched { get { return Baseball.FormatInningsFromOuts( OutsPitched ); } }
 		public string FormattedWalksAndHitsPerInningPitched { get { return ( IsWalksAndHitsPerInningPitchedValid ? WalksAndHitsPerInningPitched.ToString( @"0.000" ) : ( @"-" + Baseball.DecimalPoint + @"---" ) ); } }
 		/// <summary>
@@ -104,18 +104,18 @@ namespace MileTix
 		/// Scaled to nine innings; 10 earned runs over 60 outs (20 innings) gives 9 * 10 / 20 =
 		/// 4.50.
 		/// </summary>
-		public float EarnedRunAverage { get { return ( !IsEarnedRunAverageValid ? 0 : ( (float)( 9 * EarnedRuns ) / InningsPitched ) ); } }
+		public float EarnedRunAverage { get { return ( !IsEarnedRunAverageValid ? 0 : ( (float)( Baseball.InningsPerRegulationGame * EarnedRuns ) / InningsPitched ) ); } }
 		public string FormattedEarnedRunAverage { get { return ( IsEarnedRunAverageValid ? EarnedRunAverage.ToString( @"F2" ) : ( @"-" + Baseball.DecimalPoint + @"--" ) ); } }
 		public bool IsWalksAndHitsPerInningPitchedValid { get { return ( 0 < OutsPitched ); } }
 		public float WalksAndHitsPerInningPitched { get { return ( !IsWalksAndHitsPerInningPitchedValid ? 0 : ( (float)( BasesOnBalls + Hits ) / InningsPitched ) ); } }
 		public bool IsHitsPerNineInningsValid { get { return ( 0 < OutsPitched ); } }
-		public float HitsPerNineInnings { get { return ( !IsHitsPerNineInningsValid ? 0 : ( (float)( 9 * Hits ) / InningsPitched ) ); } }
+		public float HitsPerNineInnings { get { return ( !IsHitsPerNineInningsValid ? 0 : ( (float)( Baseball.InningsPerRegulationGame * Hits ) / InningsPitched ) ); } }
 		public bool IsHomeRunsPerNineInningsValid { get { return ( 0 < OutsPitched ); } }
-		public float HomeRunsPerNineInnings { get { return ( !IsHomeRunsPerNineInningsValid ? 0 : ( (float)( 9 * HomeRuns ) / InningsPitched ) ); } }
+		public float HomeRunsPerNineInnings { get { return ( !IsHomeRunsPerNineInningsValid ? 0 : ( (float)( Baseball.InningsPerRegulationGame * HomeRuns ) / InningsPitched ) ); } }
 		public bool IsBasesOnBallsPerNineInningsValid { get { return ( 0 < OutsPitched ); } }
-		public float BasesOnBallsPerNineInnings { get { return ( !IsBasesOnBallsPerNineInningsValid ? 0 : ( (float)( 9 * BasesOnBalls ) / InningsPitched ) ); } }
+		public float BasesOnBallsPerNineInnings { get { return ( !IsBasesOnBallsPerNineInningsValid ? 0 : ( (float)( Baseball.InningsPerRegulationGame * BasesOnBalls ) / InningsPitched ) ); } }
 		public bool IsStrikeoutsPerNineInningsValid { get { return ( 0 < OutsPitched ); } }
-		public float StrikeoutsPerNineInnings { get { return ( !IsStrikeoutsPerNineInningsValid ? 0 : ( (float)( 9 * Strikeouts ) / InningsPitched ) ); } }
+		public float StrikeoutsPerNineInnings { get { return ( !IsStrikeoutsPerNineInningsValid ? 0 : ( (float)( Baseball.InningsPerRegulationGame * Strikeouts ) / InningsPitched ) ); } }
 		public bool IsStrikeoutsPerBaseOnBallsValid { get { return ( 0 < BasesOnBalls ); } }
 		public float StrikeoutsPerBaseOnBalls { get { return ( !IsStrikeoutsPerBaseOnBallsValid ? 0 : ( (float)Strikeouts / (float)BasesOnBalls ) ); } }
 		/// <summary>
@@ -289,7 +289,7 @@ namespace MileTix
 			// = 23 outs. Text with no dot has no extra outs.
 			Debug.Assert( sOutsPitched.Contains( '.' ) );
 			var parts = sOutsPitched.Split( '.' );
-			var outsPitched = 3 * Utils.Convert( parts[ 0 ], 0 ) + ( parts.Length > 1 ? Utils.Convert( parts[ 1 ], 0 ) : 0 );
+			var outsPitched = Baseball.OutsPerHalfInning * Utils.Convert( parts[ 0 ], 0 ) + ( parts.Length > 1 ? Utils.Convert( parts[ 1 ], 0 ) : 0 );
 
 			// holds and blown saves are not in this list, so keep them at zero.
 			var holds = 0;

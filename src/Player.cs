@@ -22,7 +22,7 @@ namespace MileTix
 		{
 			System.Diagnostics.Debug.Assert(str != null);
 
-			Handedness hand = (Handedness)(-1);
+			Handedness hand = InvalidHandedness;
 
 			switch (str.ToLower())
 			{
@@ -129,9 +129,9 @@ namespace MileTix
 			var twitterUrl = ParseTwitterUrlFromBaseballReferenceHtml(html, startPos, out endPos);
 			var positions = ParsePositionsFromBaseballReferenceHtml(html, startPos, out endPos);
 			var bats = ParseBatsFromBaseballReferenceHtml(html, startPos, out endPos);
-			System.Diagnostics.Debug.Assert(bats != (Handedness)(-1));
+			System.Diagnostics.Debug.Assert(bats != InvalidHandedness);
 			var throws = ParseThrowsFromBaseballReferenceHtml(html, startPos, out endPos);
-			System.Diagnostics.Debug.Assert(throws != (Handedness)(-1));
+			System.Diagnostics.Debug.Assert(throws != InvalidHandedness);
 			var heightInInches = ParseHeightFromBaseballReferenceHtml(html, startPos, out endPos);
 			System.Diagnostics.Debug.Assert(heightInInches != 0);
 			var weightInPounds = ParseWeightFromBaseballReferenceHtml(html, startPos, out endPos);
@@ -425,7 +425,7 @@ namespace MileTix
 			bool isHighLow = Utils.IgnoreCaseIndexOf(uniText, "/uniform-numbers.shtml#num_") >= 0;
 
 			// team
-			MLB.Team team = (MLB.Team)(-1);
+			MLB.Team team = MLB.InvalidTeam;
 			int addedNumber = 0;
 			if (isHighLow)
 			{
@@ -451,7 +451,7 @@ namespace MileTix
 
 			System.Diagnostics.Debug.Assert(years.Length == 2);
 			System.Diagnostics.Debug.Assert(years.All(y => y != 0));
-			System.Diagnostics.Debug.Assert(team != (MLB.Team)(-1));
+			System.Diagnostics.Debug.Assert(team != MLB.InvalidTeam);
 			System.Diagnostics.Debug.Assert(addedNumber >= 0 && addedNumber < 100);
 			return new UniformNumber(team, addedNumber, years[0], years[1]);
 		}
@@ -1211,7 +1211,7 @@ namespace MileTix
 			return (stats.Count > 0) ?
 				stats.OrderByDescending(kvp => kvp.Value).First()
 					.Key :
-				(Baseball.Position)(-1);
+				Baseball.InvalidPosition;
 		}
 
 		public object Clone()

@@ -41,7 +41,7 @@ public class YearTeamFieldingStats : FieldingStats {
         Debug.Assert(cells != null);
 
         int year = Utils.Convert(cells[0], 0);
-        MLB.Team team = (MLB.Team)(-1);
+        MLB.Team team = MLB.InvalidTeam;
         string abbreviation = cells[2];
 
         // The stats-reference abbreviation table is checked first; only abbreviations missing from
@@ -147,18 +147,18 @@ public class YearTeamFieldingStats : FieldingStats {
             int year = Utils.Convert(yearStatString, 0);
 
             // Rows before 1876 are dropped.
-            if (year < 1876) {
+            if (year < MLB.NationalLeagueInauguralYear) {
                 continue;
                 }
 
-            MLB.Team team = (MLB.Team)(-1);
+            MLB.Team team = MLB.InvalidTeam;
         
             if (BaseballReference.BrTeamToMlbTeam.ContainsKey(abbreviation)) {
                 team = BaseballReference.BrTeamToMlbTeam[abbreviation];
                 }
             else {
                 // A row is dropped only when the abbreviation maps to no defined team.
-                if (-1 == (int)(team = MLB.GetTeamCode(abbreviation, year))) {
+                if (MLB.InvalidTeam == (team = MLB.GetTeamCode(abbreviation, year))) {
                     if (!Enum.IsDefined(typeof(MLB.Team), team)) {
                         continue;
                         }

@@ -124,7 +124,7 @@ namespace MileTix
 				var year = Utils.Convert( sYear, 0 );
 
 				// year limit to match team names
-				if ( year < 1876 ) // first MLB ball
+				if ( year < MLB.NationalLeagueInauguralYear ) // first MLB ball
 					continue;
 
 				var sTeam = cells[ 1 ];
