@@ -366,14 +366,14 @@ namespace MileTix {
         }
 
         public string ToHtml(IEnumerable<KeyValuePair<string,string>> playerLinks = null) {
-            var dovHtml = GetDayOfYearHtml() + ",&nbsp;" + GetYearHtml(); 
+            var dateHtml = GetDayOfYearHtml() + ",&nbsp;" + GetYearHtml(); 
             var text = Utils.CapitalizeFirstLetter(Utils.FixOrdinals(Text));
             if (playerLinks != null) {
                 text = QuaviTor.InsertLinksForPlayerNames(text, playerLinks);
             }
             // An inexact date gets a "?" after the date cell, as in ToString.
             return string.Format("<tr valign=top><td align=right><b>{0}{2}:</b></td>" + 
-                                    "<td align=left>{1}</td></tr>", dovHtml, text, 
+                                    "<td align=left>{1}</td></tr>", dateHtml, text, 
                                     IsDateExact ? string.Empty : "?");
         }
 

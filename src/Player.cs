@@ -838,12 +838,12 @@ namespace MileTix
 					int linkPos = Utils.IgnoreCaseIndexOf(block, "<");
 					// A segment with no link, such as an empty one after a trailing ';', names no one.
 					if (linkPos < 0) continue;
-					var text1 = block.Substring(0, linkPos).Trim();
-					if (text1.ToLowerInvariant().EndsWith(" of"))
+					var relationshipText = block.Substring(0, linkPos).Trim();
+					if (relationshipText.ToLowerInvariant().EndsWith(" of"))
 					{
-						text1 = text1.Substring(0, text1.Length - " of".Length);
+						relationshipText = relationshipText.Substring(0, relationshipText.Length - " of".Length);
 					}
-					var relationship = Relative.ParseRelationship(text1);
+					var relationship = Relative.ParseRelationship(relationshipText);
 					var linksText = block.Substring(linkPos).Trim();
 					var links = linksText.Split(',').Select(p => p.Trim()).ToList();
 					foreach (var link in links)

@@ -180,8 +180,7 @@ namespace MileTix
             // The id is "Last_First" with periods removed and diacritics stripped. For example,
             // "J.R." "Núñez" gives "Nunez_JR".
             var dirty = string.Format("{0}_{1}", lastName, firstName).Replace(".", string.Empty);
-            var id = Utils.RemoveDiacritics(dirty);
-            return id;
+            return Utils.RemoveDiacritics(dirty);
         }
 
         public static void WritePlayerRoster(IEnumerable<Player> players)
@@ -270,8 +269,7 @@ namespace MileTix
             sb.Append(GeneratePlayerRosterTableFooter());
             sb.Append(GeneratePlayerRosterFileFooter());
 
-            var text = sb.ToString();
-            return text;
+            return sb.ToString();
         }
 
         private static string GeneratePlayerRosterTableFooter()
@@ -692,11 +690,11 @@ namespace MileTix
                 if (pos >= 0)
                 {
                     var dateString = line.Substring(0, pos).Trim();
-                    var text2 = Utils.CapitalizeFirstLetter(line.Substring(pos + 1).Trim());
+                    var entryText = Utils.CapitalizeFirstLetter(line.Substring(pos + 1).Trim());
                     DateTime date;
                     if (DateTime.TryParse(dateString, out date))
                     {
-                        entries.Add(new DatedText(date, text2, true));
+                        entries.Add(new DatedText(date, entryText, true));
                     }
                 }
             }
@@ -785,8 +783,7 @@ namespace MileTix
                 sb.AppendLine("</table>");
             }
 
-            var formatted = sb.ToString();
-            return formatted;
+            return sb.ToString();
         }
 
         private static string FormatThisDateInAstrosHistory(IList<DatedText> tdiah,
@@ -1164,12 +1161,12 @@ namespace MileTix
                     sb.Append(string.Format("<tr bgcolor={0}>", TableRowHtmlColors[r % TableRowHtmlColors.Length]));
                     values.ForEach(value => sb.AppendFormat("<td>{0}</td>", value));
                     sb.AppendLine("</tr>");
-                    // Totals are kept per position across the years. The first stat is cast to
-                    // FieldingStats so that later += sums into a separate total of that type.
+                    // Totals are kept per position across the years. += returns a new
+                    // FieldingStats, so the year's own stat is left as it is.
                     if (positionStats.ContainsKey(stat.Position))
                         positionStats[stat.Position] += stat;
                     else
-                        positionStats[stat.Position] = (FieldingStats)stat;
+                        positionStats[stat.Position] = stat;
                     prevYear = stat.Year;
                     r++;
                 }
@@ -1262,8 +1259,7 @@ namespace MileTix
                 sb.AppendLine("</script>");
             }
 
-            var html = sb.ToString();
-            return html;
+            return sb.ToString();
         }
 
         private static string GetQuaviTorSeasonHistoryLink(int year)
@@ -1402,8 +1398,7 @@ namespace MileTix
                 sb.AppendLine("</script>");
             }
 
-            var html = sb.ToString();
-            return html;
+            return sb.ToString();
         }
 
         private static string FormatBattingStats(Player player, MLB.Team team = MLB.Team.HOU)
@@ -1547,8 +1542,7 @@ namespace MileTix
                 sb.AppendLine("</script>");
             }
 
-            var html = sb.ToString();
-            return html;
+            return sb.ToString();
         }
 
         private static string FormatOpponentBattingStats(Player player, MLB.Team team = MLB.Team.HOU)
@@ -1684,8 +1678,7 @@ namespace MileTix
                 sb.AppendLine("</script>");
             }
 
-            var html = sb.ToString();
-            return html;
+            return sb.ToString();
         }
 
         public static string GetInternalPlayerLink(Player player)

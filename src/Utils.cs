@@ -2294,8 +2294,7 @@ namespace MileTix
 					first = false;
 				}
 			}
-			bool retval = true;
-			return retval;
+			return true;
 		}
 
 		/// <summary>
